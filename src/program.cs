@@ -19,9 +19,6 @@ namespace Net2ParkingClient
             DoHandleException(ex.Exception);
         } //End function MyThreadExeptionHandler
 
-        /// <summary>
-        /// Not subscribed in Main, so this handler never runs as shown.
-        /// </summary>
         static void MyUnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs ex)
         {
             DoHandleException(ex.ExceptionObject as Exception);
@@ -54,6 +51,7 @@ namespace Net2ParkingClient
                 m_Logger.InfoFormat("Application V{0} started", Version.ToString());
 
                 Application.ThreadException += new ThreadExceptionEventHandler(MyThreadExeptionHandler);
+                AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(MyUnhandledExceptionHandler);
 
                 // Routes exceptions raised on the UI thread to the ThreadException handler so the
                 // process keeps running. It must be set before any window is created, so it stays

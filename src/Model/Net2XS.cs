@@ -7,6 +7,12 @@ using System.Reflection;
 
 namespace Net2ParkingClient.Model
 {
+    /// <summary>
+    /// Signatures with no arguments for connection change handlers.
+    /// </summary>
+    public delegate void ReconnectHandler();
+    public delegate void DisconnectHandler();
+
     public class Net2XS
     {
         /// <summary>
