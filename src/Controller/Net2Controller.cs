@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Paxton.Net2.OemClientLibrary;
+using EventViewEnums = Paxton.Net2.OemClientLibrary.EventViewEnums;
 using System.Windows.Forms;
 using System.Data;
 using log4net;
@@ -30,6 +31,12 @@ namespace Net2ParkingClient.Controller
         /// area used by an access level.
         /// </summary>
         private static int OUTSIDE_WORLD_AREA_ID = 1000000;
+
+        /// <summary>
+        /// Handed on to the Net2XS of each Connect.
+        /// </summary>
+        private DisconnectHandler m_DisconnectHandler;
+        private ReconnectHandler m_ReconnectHandler;
 
         public Net2Controller()
         {
@@ -64,8 +71,20 @@ namespace Net2ParkingClient.Controller
             // Net2XS instance.
             Disconnect();
             m_Net2 = new Net2XS();
+            m_Net2.AddDisconnectHandler(m_DisconnectHandler);
+            m_Net2.AddReconnectHandler(m_ReconnectHandler);
 
             return m_Net2.Connect(host);
+        }
+
+        public void AddDisconnectHandler(DisconnectHandler handler)
+        {
+            m_DisconnectHandler += handler;
+        }
+
+        public void AddReconnectHandler(ReconnectHandler handler)
+        {
+            m_ReconnectHandler += handler;
         }
 
         public void Disconnect()
