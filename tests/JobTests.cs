@@ -152,6 +152,12 @@ namespace Net2ParkingClient.Tests
             net2.Net2ServerReconnected(null, new Net2OemReconnectedEventArgs(true));
             Assert.Equal(2, back);
             Assert.True(net2.IsConnected);
+
+            // a reconnect that keeps the session needs no logon to be live again
+            net2.Net2ServerDisconnected(null, new Net2OemDisconnectedEventArgs());
+            net2.Net2ServerReconnected(null, new Net2OemReconnectedEventArgs(false));
+            Assert.Equal(3, back);
+            Assert.NotNull(net2.QueryDb("select 1"));
             net2.Dispose();
         }
     }

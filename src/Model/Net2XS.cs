@@ -34,6 +34,9 @@ namespace Net2ParkingClient.Model
         private int m_CurrentOperatorLevel;
         private string m_Password;
         private bool m_Connected;
+        // Set by a successful logon and cleared by Dispose, so a reconnect that keeps the server's
+        // session knows whether that session was authenticated.
+        private bool m_Authenticated;
         private Dictionary<int, string> m_Operators;
 
         /// <summary>
@@ -164,6 +167,7 @@ namespace Net2ParkingClient.Model
             }
 
             m_Connected = true;
+            m_Authenticated = true;
             // Raised on every successful logon, including the automatic one after a server
             // reconnect.
             OnReconnectEvent();
@@ -292,6 +296,7 @@ namespace Net2ParkingClient.Model
         public void Dispose()
         {
             m_Connected = false;
+            m_Authenticated = false;
 
             lock (m_Padlock)
             {
@@ -306,16 +311,16 @@ namespace Net2ParkingClient.Model
         public void Net2ServerDisconnected(object sender, Net2OemDisconnectedEventArgs e)
         {
             logger.Warn("Lost connection with Net2 server");
-            // Marks the session dead so every guarded call throws until re-authentication
-            // succeeds.
+            // Marks the session dead so every guarded call throws until the server reconnects
+            // keeping the session, or re-authentication succeeds.
             m_Connected = false;
             OnDisconnectEvent();
         }
 
         public void Net2ServerReconnected(object sender, Net2OemReconnectedEventArgs e)
         {
-            // When the server keeps the session no logon is replayed and ReconnectEvent is not
-            // raised here.
+            // When the server keeps the session no logon is replayed: an authenticated session is
+            // live again as it was, and ReconnectEvent is raised here.
             if (e.ReAuthenticationRequired)
             {
                 logger.Warn("Reconnected to Net2 server");
@@ -326,10 +331,16 @@ namespace Net2ParkingClient.Model
                     // ReconnectEvent again.
                     Authenticate(m_UserId, m_Password);
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // do nothing, if authentication fails will be detected by the caller
+                    // The session stays unauthenticated, so guarded calls keep throwing.
+                    logger.Error("Failed to log on again after reconnecting to the Net2 server", ex);
                 }
+            }
+            else if (m_Authenticated)
+            {
+                m_Connected = true;
+                OnReconnectEvent();
             }
         }
 
