@@ -231,7 +231,7 @@ namespace Net2ParkingClient.Model
                 // An SDK older than the server is accepted; only a newer one is rejected.
                 if (m_ClientVersion > net2Version)
                 {
-                    throw new Net2XSException(string.Format("Your Net2 m_Client SDK is of a higher version ({0}) than the Net2 server ({1}). This is known to cause issues.", Getm_ClientVersionStr(), GetServerVersionStr()));
+                    throw new Net2XSException(string.Format("Your Net2 client SDK is of a higher version ({0}) than the Net2 server ({1}). This is known to cause issues.", GetClientVersionStr(), GetServerVersionStr()));
                 }
             }
         }
@@ -241,7 +241,7 @@ namespace Net2ParkingClient.Model
             return net2Version;
         }
 
-        public int Getm_ClientVersionInt()
+        public int GetClientVersionInt()
         {
             return m_ClientVersion;
         }
@@ -261,7 +261,7 @@ namespace Net2ParkingClient.Model
             return BinVersionToStr(net2Version);
         }
 
-        public string Getm_ClientVersionStr()
+        public string GetClientVersionStr()
         {
             return BinVersionToStr(m_ClientVersion);
         }
