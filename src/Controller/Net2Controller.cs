@@ -49,7 +49,7 @@ namespace Net2ParkingClient.Controller
         {
             get
             {
-                return Net2XS.BinVersionToStr(418);
+                return Net2XS.BinVersionToStr(Net2XS.MIN_VERSION);
             }
         }
 
