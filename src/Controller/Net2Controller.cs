@@ -276,7 +276,7 @@ namespace Net2ParkingClient.Controller
                 + @"ORDER BY b.SerialNumber, b.SubAddress",
                 accessLevelId);
 
-            DataSet dataSet = m_Net2.QueryDb(sql.ToString());
+            DataSet dataSet = m_Net2.QueryDb(sql);
 
             if (false == DataSetReader.IsValid(dataSet))
             {
@@ -379,7 +379,7 @@ namespace Net2ParkingClient.Controller
 
             if (false == DataSetReader.IsValid(dataSet))
             {
-                throw new Net2XSException(String.Format("Failed to fetch devices"));
+                throw new Net2XSException("Failed to fetch devices");
             }
 
             DeviceRecord un = null;
@@ -443,7 +443,7 @@ namespace Net2ParkingClient.Controller
 
             if (false == DataSetReader.IsValid(dataSetDoorNames))
             {
-                throw new Net2XSException(String.Format("Failed to fetch Doornames"));
+                throw new Net2XSException("Failed to fetch Doornames");
             }
 
             Dictionary<Int32, String> dictDoorNames = new Dictionary<int, string>();

@@ -379,7 +379,7 @@ namespace Net2ParkingClient.Model
             CheckClient();
 
             string query = String.Format("userID={0}", userId);
-            Dictionary<int, IUserView> userList = new Dictionary<int, IUserView>();
+            Dictionary<int, IUserView> userList;
 
             lock (m_Padlock)
             {
