@@ -284,7 +284,7 @@ namespace Net2ParkingClient.Controller
             }
 
             Dictionary<int, TimeZoneDeviceRecord> dictTimeZoneDeviceRecords = new Dictionary<int, TimeZoneDeviceRecord>();
-            TimeZoneDeviceRecord un = null;
+            TimeZoneDeviceRecord deviceRecord = null;
 
 
             // Rows for devices not in dictDevDict are skipped; several rows of one device share a
@@ -297,12 +297,12 @@ namespace Net2ParkingClient.Controller
                     //create and save unique TimeZoneDeviceRecord
                     if (dictTimeZoneDeviceRecords.ContainsKey(address))
                     {
-                        un = dictTimeZoneDeviceRecords[address];
+                        deviceRecord = dictTimeZoneDeviceRecords[address];
                     }
                     else
                     {
-                        un = TimeZoneDeviceRecord.GetClone(dictDevDict[address]);
-                        dictTimeZoneDeviceRecords.Add(address, un);
+                        deviceRecord = TimeZoneDeviceRecord.GetClone(dictDevDict[address]);
+                        dictTimeZoneDeviceRecords.Add(address, deviceRecord);
                     }
 
                     
@@ -313,9 +313,9 @@ namespace Net2ParkingClient.Controller
                     // Sub-address 1 is the reader for the to direction, any other sub-address the
                     // from direction, matching the split in GetDeviceRecords.
                     if (subAddress == 1)
-                        un.ToTimeZoneId = timeZoneId;
+                        deviceRecord.ToTimeZoneId = timeZoneId;
                     else
-                        un.FromTimeZoneId = timeZoneId;
+                        deviceRecord.FromTimeZoneId = timeZoneId;
                 }
             }
 
@@ -382,7 +382,7 @@ namespace Net2ParkingClient.Controller
                 throw new Net2XSException("Failed to fetch devices");
             }
 
-            DeviceRecord un = null;
+            DeviceRecord deviceRecord = null;
             // now fetch all doornames
             Dictionary<Int32, String> dictDoorNames = GetDoorNames();
 
@@ -417,14 +417,14 @@ namespace Net2ParkingClient.Controller
                 // the same address makes Add throw.
                 if (subAddress == 1)
                 {
-                    un = new DeviceRecord(address, doorName);
-                    un.SetToArea(readerId, toAreaId, readerType, readerMode, readerName, toAreaName);
-                    dictDevDict.Add(address, un);
+                    deviceRecord = new DeviceRecord(address, doorName);
+                    deviceRecord.SetToArea(readerId, toAreaId, readerType, readerMode, readerName, toAreaName);
+                    dictDevDict.Add(address, deviceRecord);
                 }
                 else
                 {
-                    un = dictDevDict[address];
-                    un.SetFromArea(readerId, toAreaId, readerType, readerMode, readerName, toAreaName);
+                    deviceRecord = dictDevDict[address];
+                    deviceRecord.SetFromArea(readerId, toAreaId, readerType, readerMode, readerName, toAreaName);
                 }
             }
 
