@@ -158,6 +158,13 @@ namespace Net2ParkingClient.Tests
             net2.Net2ServerReconnected(null, new Net2OemReconnectedEventArgs(false));
             Assert.Equal(3, back);
             Assert.NotNull(net2.QueryDb("select 1"));
+
+            // once a logon replay fails, a kept session is not a logged-on one
+            Assert.Throws<Net2XSException>(() => net2.Authenticate(1, "wrong"));
+            net2.Net2ServerDisconnected(null, new Net2OemDisconnectedEventArgs());
+            net2.Net2ServerReconnected(null, new Net2OemReconnectedEventArgs(true));
+            net2.Net2ServerReconnected(null, new Net2OemReconnectedEventArgs(false));
+            Assert.False(net2.IsConnected);
             net2.Dispose();
         }
     }

@@ -333,7 +333,9 @@ namespace Net2ParkingClient.Model
                 }
                 catch (Exception ex)
                 {
-                    // The session stays unauthenticated, so guarded calls keep throwing.
+                    // The session stays unauthenticated, so guarded calls keep throwing, also
+                    // after a later reconnect that keeps this session.
+                    m_Authenticated = false;
                     logger.Error("Failed to log on again after reconnecting to the Net2 server", ex);
                 }
             }
